@@ -5,15 +5,15 @@ using System.Linq.Expressions;
 using System.Net.Http.Formatting;
 using System.Web.Http;
 
-using System.Web.OData.Routing;
+using Microsoft.AspNet.OData.Routing;
 
 using ODContainment.Models;
 
 using Microsoft.OData.Edm;
-using System.Web.OData.Builder;
+using Microsoft.AspNet.OData.Builder;
 
-using System.Web.OData;
-using System.Web.OData.Extensions;
+using Microsoft.AspNet.OData;
+using Microsoft.AspNet.OData.Extensions;
 
 namespace ODContainment
 {
