@@ -41,6 +41,7 @@ namespace ODContainment
             // The model namespace follows the Customer class namespace, so renaming that namespace
             // changes the qualified names of GetCount and ResetDataSource.
             modelBuilder.Namespace = typeof(Customer).Namespace;
+            config.Select().Expand().Filter().OrderBy().MaxTop(null).Count();
             config.MapODataServiceRoute("OData", "odata", modelBuilder.GetEdmModel());
             // Clearing the formatters leaves plain JSON as the only serializer registered here.
             config.Formatters.Clear();

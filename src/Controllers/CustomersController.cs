@@ -51,12 +51,18 @@ namespace ODContainment.Controllers
         }
 
         [EnableQuery]
-        public IHttpActionResult GetCurrentOrder(int key, int piKey)
+        public IHttpActionResult GetCurrentOrder(int key)
         {
-            // The order is looked up by customer only; piKey does not affect which order is
-            // returned.
             Order order = _Customers.Single(c => c.CustomerID == key).CurrentOrder;
             return Ok(order);
+        }
+
+        [HttpGet]
+        [ODataRoute("Customers({CustomerId})/OrdersShipped/ODContainment.Models.GetCount(ShippingAddressContains={ShippingAddressContains})")]
+        public IHttpActionResult GetCount(int CustomerId, [FromODataUri] string ShippingAddressContains)
+        {
+            IList<Order> orders = _Customers.Single(c => c.CustomerID == CustomerId).OrdersShipped;
+            return Ok(orders.Count(o => o.ShippingAddress != null && o.ShippingAddress.Contains(ShippingAddressContains)));
         }
 
         public IHttpActionResult PostToOrdersShippedFromCustomer(int key, Order pi)
