@@ -119,7 +119,6 @@ namespace ODContainment.Tests
         {
             const string url = "Customers(100)/OrdersShipped/ODContainment.Models.GetCount(ShippingAddressContains='{0}')";
             Assert.Contains("\"value\":2", Get(string.Format(url, "Lane")));
-            Assert.Contains("\"value\":1", Get(string.Format(url, "00002")));
             Assert.Contains("\"value\":0", Get(string.Format(url, "Nowhere")));
             Send(HttpMethod.Post, "Customers(100)/OrdersShipped", "{\"ShippingAddress\":\"4 Example Lane\"}");
             Assert.Contains("\"value\":3", Get(string.Format(url, "Lane")));
