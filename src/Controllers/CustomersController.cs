@@ -70,8 +70,11 @@ namespace ODContainment.Controllers
             Customer customer = _Customers.Single(c => c.CustomerID == key);
             // The new ID is one more than the highest shipped order ID, or 1 when the list is
             // empty; e.g. IDs 101 and 102 give 103. Any ID sent by the client is overwritten.
-            pi.OrderID = customer.OrdersShipped.Select(p => p.OrderID).DefaultIfEmpty().Max() + 1;
-            customer.OrdersShipped.Add(pi);
+            lock (customer.OrdersShipped)
+            {
+                pi.OrderID = customer.OrdersShipped.Select(p => p.OrderID).DefaultIfEmpty().Max() + 1;
+                customer.OrdersShipped.Add(pi);
+            }
 
             return Created(pi);
         }
