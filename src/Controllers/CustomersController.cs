@@ -65,18 +65,18 @@ namespace ODContainment.Controllers
             return Ok(orders.Count(o => o.ShippingAddress != null && o.ShippingAddress.Contains(ShippingAddressContains)));
         }
 
-        public IHttpActionResult PostToOrdersShippedFromCustomer(int key, Order pi)
+        public IHttpActionResult PostToOrdersShippedFromCustomer(int key, Order order)
         {
             Customer customer = _Customers.Single(c => c.CustomerID == key);
             // The new ID is one more than the highest shipped order ID, or 1 when the list is
             // empty; e.g. IDs 101 and 102 give 103. Any ID sent by the client is overwritten.
             lock (customer.OrdersShipped)
             {
-                pi.OrderID = customer.OrdersShipped.Select(p => p.OrderID).DefaultIfEmpty().Max() + 1;
-                customer.OrdersShipped.Add(pi);
+                order.OrderID = customer.OrdersShipped.Select(o => o.OrderID).DefaultIfEmpty().Max() + 1;
+                customer.OrdersShipped.Add(order);
             }
 
-            return Created(pi);
+            return Created(order);
         }
 
         [ODataRoute("Customers({CustomerId})/CurrentOrder")]
@@ -92,7 +92,7 @@ namespace ODContainment.Controllers
         public IHttpActionResult PutToOrderShipped(int CustomerId, int OrderId, [FromBody] Order Order)
         {
             Customer customer = _Customers.Single(c => c.CustomerID == CustomerId);
-            Order order = customer.OrdersShipped.Single(p => p.OrderID == OrderId);
+            Order order = customer.OrdersShipped.Single(o => o.OrderID == OrderId);
             // Only the shipping address is copied onto the stored order; the response echoes the
             // request body, not the stored order.
             order.ShippingAddress = Order.ShippingAddress;
@@ -104,7 +104,7 @@ namespace ODContainment.Controllers
         public IHttpActionResult DeleteOrderShippedFromCustomer(int CustomerId, int OrderId)
         {
             Customer customer = _Customers.Single(c => c.CustomerID == CustomerId);
-            Order order = customer.OrdersShipped.Single(p => p.OrderID == OrderId);
+            Order order = customer.OrdersShipped.Single(o => o.OrderID == OrderId);
             // Remove only fails here if the list changed after the lookup, since Single has
             // already found the order.
             if (customer.OrdersShipped.Remove(order))
