@@ -141,7 +141,7 @@ namespace ODContainment.Controllers
         /// </summary>
         private static IList<Customer> InitCustomers()
         {
-            List<Customer> Customers = new List<Customer>
+            return new List<Customer>
             {
                 new Customer
                 {
@@ -167,7 +167,6 @@ namespace ODContainment.Controllers
                     }
                 }
             };
-            return Customers;
         }
     }
 }
