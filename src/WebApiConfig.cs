@@ -29,7 +29,7 @@ namespace ODContainment
             ODataConventionModelBuilder modelBuilder = new ODataConventionModelBuilder();
             EntityTypeConfiguration<Order> orderType = modelBuilder.EntityType<Order>();
 
-            modelBuilder.EntitySet<ODContainment.Models.Customer>("Customers");
+            modelBuilder.EntitySet<Customer>("Customers");
             // GetCount is bound to the Order collection and takes a ShippingAddressContains string
             // and returns an int.
             var function = orderType.Collection.Function("GetCount");
